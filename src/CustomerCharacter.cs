@@ -53,7 +53,7 @@ public class CustomerCharacter : MonoBehaviour {
 	}
 
 	IEnumerator HideBubbleCoroutine(float delay) {
-		yield return new WaitForSeconds (2.0f);
+		yield return new WaitForSeconds (delay);
 		bubble.SetActive (false);
 	}
 }

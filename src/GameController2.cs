@@ -1708,7 +1708,7 @@ public class GameController2 : MonoBehaviour {
 	void NoBonus() {
 		fxSparklesBonus.Stop();
 		StartCoroutine(SetNoBonusExpression());
-		int num = UnityEngine.Random.Range(6, 10);
+		int num = UnityEngine.Random.Range(6, 11);
 		if (num == 10) {
 			M1Game.Instance.PlayVoice("game", "10", 0);
 		} else {

@@ -42,7 +42,7 @@ public class InitController : MonoBehaviour {
 	}
 
 	private IEnumerator GetGameModeData() {
-		WWW request = new WWW("http://203.0.113.10/api/api.php?action=get_game_mode");
+		WWW request = new WWW(M1Game.Instance.ServerURL + "/api/api.php?action=get_game_mode");
 		yield return request;
 		if(string.IsNullOrEmpty(request.error))
 		{

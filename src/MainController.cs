@@ -160,11 +160,11 @@ public class MainController : MonoBehaviour {
 		M1Game.Instance.PlayVoice("start", null, 0f);
 		btnStart.GetComponent<Collider>().enabled = false;
 		
-		List<TojoCharacter> AllCharacters = new List<TojoCharacter>();
+		List<TojoCharactersTable> AllCharacters = new List<TojoCharactersTable>();
 		AllCharacters = GameDBController.Instance.GetAllCharacters();
 		
 		List<int> RandomCharList = new List<int>();
-		foreach(TojoCharacter temp_TojoCharacter in AllCharacters) {
+		foreach(TojoCharactersTable temp_TojoCharacter in AllCharacters) {
 			// A character is eligible when UserRank is at least its condition rank. At least one
 			// must qualify, or indexing the empty list throws.
 			if(PlayerPrefs.GetInt("UserRank") >= GameDBController.Instance.GetCharacterConditionRankByID(System.Convert.ToInt16(temp_TojoCharacter.char_id))) {
