@@ -17,7 +17,8 @@ public class Play : IDisposable
 	public Play(string mode = "0", bool withServer = true)
 	{
 		if (server == null) {
-			server = new GameServer(8765, mode);
+			// The port of the server setting the game reads.
+			server = new GameServer(new Uri(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "ServerURL.txt")).Trim()).Port, mode);
 			server.Start();
 		}
 		server.mode = mode;

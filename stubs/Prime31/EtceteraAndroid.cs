@@ -1,7 +1,7 @@
 // Stand-in for Prime31's EtceteraAndroid (Etcetera native-alert plug-in): native alerts and the
-// progress dialog, printed to the console as they happen. An alert stays pending until the host
-// presses its button with pressAlertButton.
-using System;
+// progress dialog, printed to the console through Debug.Log as they happen. An alert stays pending
+// until the host presses its button with pressAlertButton.
+using UnityEngine;
 
 namespace Prime31
 {
@@ -15,17 +15,17 @@ namespace Prime31
 		public static void showAlert(string title, string message, string button) {
 			pendingAlert = title + ": " + message + " [" + button + "]";
 			pendingAlertButton = button;
-			Console.WriteLine("[alert] " + pendingAlert);
+			Debug.Log("[alert] " + pendingAlert);
 		}
 
 		public static void showProgressDialog(string title, string message) {
 			progressDialogShown = true;
-			Console.WriteLine("[progress] " + title + ": " + message);
+			Debug.Log("[progress] " + title + (string.IsNullOrEmpty(message) ? string.Empty : ": " + message));
 		}
 
 		public static void hideProgressDialog() {
 			progressDialogShown = false;
-			Console.WriteLine("[progress] hidden");
+			Debug.Log("[progress] hidden");
 		}
 
 		// Presses a button of the pending alert: when it is that alert's button, the alert closes
@@ -36,7 +36,6 @@ namespace Prime31
 			}
 			pendingAlert = null;
 			pendingAlertButton = null;
-			Console.WriteLine("[alert] pressed " + button);
 			EtceteraAndroidManager.RaiseAlertButtonClicked(button);
 			return true;
 		}

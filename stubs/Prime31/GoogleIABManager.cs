@@ -7,9 +7,12 @@ namespace Prime31
 {
 	public static class GoogleIABManager {
 		public static event Action billingSupportedEvent;
-		public static event Action<string> billingNotSupportedEvent;
 		public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+		// Never raised: billing is always supported here and an inventory query always succeeds.
+#pragma warning disable 0067
+		public static event Action<string> billingNotSupportedEvent;
 		public static event Action<string> queryInventoryFailedEvent;
+#pragma warning restore 0067
 		public static event Action<string, string> purchaseCompleteAwaitingVerificationEvent;
 		public static event Action<GooglePurchase> purchaseSucceededEvent;
 		public static event Action<string, int> purchaseFailedEvent;
