@@ -139,43 +139,25 @@ public class M1Game : MonoBehaviour {
 
 	#region Weighted draws
 
-	/// <summary>
-	/// count gimmick ids drawn by weight, repeats allowed.
-	/// </summary>
 	public List<int> GetRandomGimmicksFromListByWeight(List<TableGimmickGroups> list, int count) {
-		WeightedRandomPool pool = new WeightedRandomPool();
-		foreach(TableGimmickGroups gimmick in list) {
-			pool.Add(gimmick.gimmick_id, gimmick.weight);
-		}
-		List<int> result = new List<int>();
-		for(int i = 0; i < count; i++) {
-			result.Add(pool.Get());
-		}
-		return result;
+		return DrawByWeight(list.ConvertAll(gimmick => new int[] { gimmick.gimmick_id, gimmick.weight }), count);
 	}
 
-	/// <summary>
-	/// count item ids drawn by weight, repeats allowed.
-	/// </summary>
 	public List<int> GetRandomDropItemsFromListByWeight(List<DropItem> list, int count) {
-		WeightedRandomPool pool = new WeightedRandomPool();
-		foreach(DropItem dropItem in list) {
-			pool.Add(dropItem.item_id, dropItem.weight);
-		}
-		List<int> result = new List<int>();
-		for(int i = 0; i < count; i++) {
-			result.Add(pool.Get());
-		}
-		return result;
+		return DrawByWeight(list.ConvertAll(dropItem => new int[] { dropItem.item_id, dropItem.weight }), count);
+	}
+
+	public List<int> GetRandomGachaItemsFromListByWeight(List<TableGachaItem> list, int count) {
+		return DrawByWeight(list.ConvertAll(gachaItem => new int[] { gachaItem.item_id, gachaItem.weight }), count);
 	}
 
 	/// <summary>
-	/// count item ids drawn by weight, repeats allowed.
+	/// count ids drawn by weight from {id, weight} pairs, repeats allowed.
 	/// </summary>
-	public List<int> GetRandomGachaItemsFromListByWeight(List<TableGachaItem> list, int count) {
+	List<int> DrawByWeight(List<int[]> idsAndWeights, int count) {
 		WeightedRandomPool pool = new WeightedRandomPool();
-		foreach(TableGachaItem gachaItem in list) {
-			pool.Add(gachaItem.item_id, gachaItem.weight);
+		foreach(int[] idAndWeight in idsAndWeights) {
+			pool.Add(idAndWeight[0], idAndWeight[1]);
 		}
 		List<int> result = new List<int>();
 		for(int i = 0; i < count; i++) {
