@@ -125,7 +125,6 @@ namespace UnityEngine
 			}
 			return cache[path] = found;
 		}
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 	}
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
@@ -164,7 +163,6 @@ namespace UnityEngine
 		public static void Save() { File.WriteAllLines(File_, values.Select(kv => kv.Key + "\t" + kv.Value)); }
 
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); Save(); }
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			int v;
@@ -178,15 +176,12 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Player.Log("[log] " + message); }
-		public static void LogWarning(object message) { Player.Log("[warning] " + message); }
-		public static void LogError(object message) { Player.Log("[error] " + message); }
 	}
 
 	// A real HTTP GET, finished when made, so the frame that yields it resumes on the next one.
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-		public string url { get; private set; }
 		public byte[] bytes { get; private set; }
 		public string error { get; private set; }
 		public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
@@ -195,7 +190,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			try {
 				using (HttpResponseMessage response = client.Send(new HttpRequestMessage(HttpMethod.Get, url))) {
 					bytes = response.Content.ReadAsByteArrayAsync().Result;
@@ -205,6 +199,5 @@ namespace UnityEngine
 				error = e.GetBaseException().Message;
 			}
 		}
-		public void Dispose() { }
 	}
 }
