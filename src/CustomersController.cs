@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Customer profile screen: blocks and restores its UI while the profile dialog is open.
+/// Customer profile screen: blocks and restores its UI while the profile dialog is open, and leads
+/// back to Inventory.
 /// </summary>
 public class CustomersController : MonoBehaviour {
 
@@ -31,5 +32,10 @@ public class CustomersController : MonoBehaviour {
 		foreach(GameObject item in UIItems) {
 			item.GetComponent<Collider>().enabled = true;
 		}
+	}
+
+	public void GoToMain() {
+		M1Game.Instance.PlaySound(1);
+		SceneTransition.Instance.LoadLevel("Inventory", SceneTransition.Transition.Dissolve, 0.3f, 0f);
 	}
 }

@@ -40,6 +40,8 @@ public class DBController : MonoBehaviour {
 			PlayerPrefs.SetInt("UserStamina", 5);
 			PlayerPrefs.SetInt("UserRank", 0);
 			PlayerPrefs.SetInt("FirstTime", 1);
+			// The customer profile shows this character until a round picks another.
+			PlayerPrefs.SetInt("CurrentCharacter", 1);
 			PlayerPrefs.Save();
 
 			int[] itemIds = new int[] { 101, 111, 151, 112, 152 };

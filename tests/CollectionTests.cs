@@ -15,12 +15,14 @@ public class CollectionTests
 			// A gacha ticket and a photo are owned too, but are no materials.
 			DBController.Instance.AddUserItem(PlayerPrefs.GetString("UserID"), 2, 1);
 			DBController.Instance.AddUserItem(PlayerPrefs.GetString("UserID"), 201, 1);
-			play.Run("open MaterialsList", "wait 0.1");
+			play.Run("call MainController.GoToInventory", "wait 1", "call InventoryController.GoToMaterialsList", "wait 1");
 			var slots = GameObject.Find("MaterialsList/scrollView").transform.Cast<Transform>();
 			Assert.Equal(new[] { "ふつうの生地 無限", "なし 無限", "タコ x3", "なし 無限", "ソース x3" }, slots.Select(s => Text(s, "Name/Label") + " " + Text(s, "Amount/Label")));
 			Assert.Equal("icon_g_112", slots.ElementAt(2).FindChild("Icon").GetComponent<UISprite>().spriteName);
 			play.Run("call MaterialsListController.GoToMain", "wait 1");
 			Assert.Equal("Inventory", Application.loadedLevelName);
+			play.Run("call InventoryController.GoToMain", "wait 1");
+			Assert.Equal("Main", Application.loadedLevelName);
 		}
 	}
 
@@ -33,9 +35,9 @@ public class CollectionTests
 	public void CustomerProfileShowsTheCharacterAndItsPhotoNumbersOnce()
 	{
 		using (var play = new Play()) {
+			// Before any round the profile is the first character's.
 			play.ToMain();
-			PlayerPrefs.SetInt("CurrentCharacter", 1);
-			play.Run("open Customers", "wait 0.1", "click BtnCustomer");
+			play.Run("call MainController.GoToInventory", "wait 1", "call InventoryController.GoToCustomers", "wait 1", "click BtnCustomer");
 			Assert.Equal("はなこ", Play.Label("customerDialog/LabelName"));
 			Assert.Equal("近所に住む小学生。\n通称:はなちゃん。", Play.Label("customerDialog/Description"));
 			Assert.Contains("chara01a", GameObject.Find("customerDialog/CharacterImage").GetComponent<UITexture>().mainTexture.name);
@@ -44,6 +46,8 @@ public class CollectionTests
 			Assert.Equal(new[] { "001" }, PhotoNumbers());
 			play.Run("call customerDialog.CloseDialog", "click BtnCustomer");
 			Assert.Equal(new[] { "001" }, PhotoNumbers());
+			play.Run("call customerDialog.CloseDialog", "call CustomersController.GoToMain", "wait 1");
+			Assert.Equal("Inventory", Application.loadedLevelName);
 		}
 	}
 
@@ -54,7 +58,7 @@ public class CollectionTests
 			play.ToMain();
 			PlayerPrefs.SetInt("CurrentCharacter", 2);
 			DBController.Instance.SaveTaikoban(PlayerPrefs.GetString("UserID"), 2, 3);
-			play.Run("open Customers", "wait 0.1", "click BtnCustomer");
+			play.Run("call MainController.GoToInventory", "wait 1", "call InventoryController.GoToCustomers", "wait 1", "click BtnCustomer");
 			Assert.Equal("result_stamp3", GameObject.Find("customerDialog/Taikoban").GetComponent<UISprite>().spriteName);
 		}
 	}

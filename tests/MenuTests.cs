@@ -32,6 +32,8 @@ public class MenuTests
 		using (var play = new Play()) {
 			play.Run("wait 1", "call InitController.StartAssetBundleDownload", "wait 3", "call TitleController.ShowHowToPlayPopup");
 			Assert.True(Shown("Title/dialogHowToPlay"));
+			play.Run("call HowToPlayDialogController.CloseHowToPlayDialog");
+			Assert.False(Shown("Title/dialogHowToPlay"));
 			play.Run("call TitleController.GoToMain", "wait 1");
 			Assert.True(Shown("Title/dialogIntro"));
 			Assert.False(GameObject.Find("Title/startButton").GetComponent<Collider>().enabled);

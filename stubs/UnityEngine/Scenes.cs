@@ -7,7 +7,7 @@
 //   Path/From/Root [Component ...] [tag:TAG] [off] [field=ref,ref,...]
 // where "{A,B}" in the path makes the line stand for each of A and B.
 // A ref is a path from the object ("/Root/Path" from the scene's root), "*N" for N children named
-// field0 to fieldN-1, or a number or word for a plain field.
+// field0 to fieldN-1, or a number or word for a plain field; "field=" leaves the field empty.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -80,6 +80,7 @@ namespace UnityEngine
 			}
 			foreach (var f in fields) {
 				string[] kv = f.Value.Split(new[] { '=' }, 2);
+				if (kv[1].Length == 0) continue;
 				Component owner = f.Key.components.First(c => Field(c.GetType(), kv[0]) != null);
 				FieldInfo field = Field(owner.GetType(), kv[0]);
 				field.SetValue(owner, Value(made, f.Key, field, kv[1].Split(',')));
@@ -90,7 +91,7 @@ namespace UnityEngine
 						foreach (FieldInfo field in t.GetFields(fieldFlags)) {
 							bool serialized = field.IsPublic ? !field.IsDefined(typeof(HideInInspector)) : field.IsDefined(typeof(SerializeField));
 							Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
-							if (!serialized || element != typeof(GameObject) && !typeof(Component).IsAssignableFrom(element) || field.GetValue(mb) != null) continue;
+							if (!serialized || element != typeof(GameObject) && !typeof(Component).IsAssignableFrom(element) || field.GetValue(mb) != null || fields.Any(f => f.Key == go && f.Value == field.Name + "=")) continue;
 							field.SetValue(mb, field.FieldType.IsArray ? Array.CreateInstance(element, 0) : Value(made, go, field, new[] { field.Name }));
 						}
 					}
