@@ -29,6 +29,7 @@ public class CustomerCharacter : MonoBehaviour {
 		Texture2D charaTex = Instantiate(Resources.Load("Characters/"+ GameDBController.Instance.GetCharacterFilenameByID(PlayerPrefs.GetInt("CurrentCharacter")).TrimEnd(new char[]{'a'})+expressionCode))
 			as Texture2D;
 
+		Destroy (GetComponent<UITexture> ().mainTexture);
 		GetComponent<UITexture> ().mainTexture = charaTex;
 		if (changeBackToNormal) {
 			StartCoroutine (SetExpressionToNormal ());
@@ -44,6 +45,7 @@ public class CustomerCharacter : MonoBehaviour {
 		Texture2D charaTex = Instantiate(Resources.Load("Characters/"+ GameDBController.Instance.GetCharacterFilenameByID(PlayerPrefs.GetInt("CurrentCharacter"))))
 			as Texture2D;
 		
+		Destroy (GetComponent<UITexture> ().mainTexture);
 		GetComponent<UITexture> ().mainTexture = charaTex;
 		bubble.SetActive (false);
 	}

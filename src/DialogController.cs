@@ -86,6 +86,7 @@ public class DialogController : MonoBehaviour {
 			// A stamp value of 0 means none has been earned, so the stamp sprite is hidden instead
 			// of naming a missing result_stamp0 sprite.
 			if(taikoban != 0){
+				transform.FindChild("Taikoban").gameObject.SetActive(true);
 				transform.FindChild("Taikoban").GetComponent<UISprite>().spriteName = "result_stamp" + taikoban.ToString();
 			}else{
 				transform.FindChild("Taikoban").gameObject.SetActive(false);
@@ -314,8 +315,9 @@ public class DialogController : MonoBehaviour {
 		}
 		
 		if(Application.loadedLevelName == "Customers"){
-			// The photo slots added in OnEnable are destroyed so that reopening the dialog does
-			// not add a second set.
+			// The photo slots and the character image copy made in OnEnable are destroyed so that
+			// reopening the dialog does not add a second set.
+			Destroy(transform.FindChild("CharacterImage").GetComponent<UITexture>().mainTexture);
 			foreach(Transform child in transform.FindChild ("PhotoNumbers").transform){
 				Destroy(child.gameObject);
 			}
@@ -327,7 +329,7 @@ public class DialogController : MonoBehaviour {
 	/// </summary>
 	public void CloseCustomersDialog(){
 		if(M1Game.Instance.IsThereEnoughStamina()){
-			gameObject.SetActive(false);
+			CloseDialog();
 		}
 	}
 }

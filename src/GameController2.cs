@@ -1299,8 +1299,6 @@ public class GameController2 : MonoBehaviour {
 
 		if(wrongMovements > 1) {
 			isPositive = false;
-		} else {
-			isPositive = true;
 		}
 
 		// Rotations are full turns in the current unbroken drag. Plain corner gimmicks give a
@@ -1894,6 +1892,7 @@ public class GameController2 : MonoBehaviour {
 
 		hasGameStarted = false;
 		isGameOver = true;
+		CancelInvoke ("CheckForBonus");
 		isDragging = false;
 		firstEntry = true;
 		trackMouse = false;

@@ -55,7 +55,7 @@ public class MaterialsListController : MonoBehaviour {
 		scrollView.GetComponent<UIScrollView>().ResetPosition();
 		scrollView.GetComponent<UIGrid>().Reposition();
 		Destroy (slotPrefab);
-		slotPrefab = new GameObject();
+		slotPrefab = null;
 	}
 	public void GoToMain() {
 		M1Game.Instance.PlaySound(1);

@@ -112,7 +112,7 @@ public class ShopController : MonoBehaviour {
 		scrollView.GetComponent<UIScrollView>().ResetPosition();
 		scrollView.GetComponent<UIGrid>().Reposition();
 		Destroy (slotPrefab);
-		slotPrefab = new GameObject();
+		slotPrefab = null;
 	}
 	public void GoToShopping() {
 		M1Game.Instance.PlaySound(1);

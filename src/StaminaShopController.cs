@@ -226,7 +226,7 @@ public class StaminaShopController : MonoBehaviour
 		
 		// Destroy Template
 		Destroy(slot);
-		slot = new GameObject();
+		slot = null;
 	}
 	
 	// ---------------------------- BUTTON CALLBACKS ----------------------------

@@ -44,7 +44,13 @@ public class CollectionTests
 			// No round played yet: no stamp. Photo 6001 is left out.
 			Assert.Null(GameObject.Find("customerDialog/Taikoban"));
 			Assert.Equal(new[] { "001" }, PhotoNumbers());
+			// Reopened after a stamp is earned, the same dialog shows it; either close leaves one
+			// set of photo numbers.
+			DBController.Instance.SaveTaikoban(PlayerPrefs.GetString("UserID"), 1, 2);
 			play.Run("call customerDialog.CloseDialog", "click BtnCustomer");
+			Assert.Equal("result_stamp2", GameObject.Find("customerDialog/Taikoban").GetComponent<UISprite>().spriteName);
+			Assert.Equal(new[] { "001" }, PhotoNumbers());
+			play.Run("call customerDialog.CloseCustomersDialog", "click BtnCustomer");
 			Assert.Equal(new[] { "001" }, PhotoNumbers());
 			play.Run("call customerDialog.CloseDialog", "call CustomersController.GoToMain", "wait 1");
 			Assert.Equal("Inventory", Application.loadedLevelName);

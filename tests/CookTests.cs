@@ -193,6 +193,39 @@ public class CookTests
 		}
 	}
 
+	// The disc that earned a bonus stays for the next gimmick, but turning it there, away from
+	// the new gimmick's place, earns nothing.
+	[Fact]
+	public void TurningADiscAwayFromTheGimmicksPlaceEarnsNoBonus()
+	{
+		using (var play = new Play()) {
+			ToPickers(play);
+			var game = Cook(play, 1);
+			typeof(GameController2).GetField("gimmicks", Private).SetValue(game, new[] { 1 }.Concat(Enumerable.Repeat(3, 39)).ToList());
+			play.Run(Turns("CT", 7));
+			Assert.Equal("18", Play.Label("Game2/scoreText"));
+			play.Run(Turns("CT", 8));
+			Assert.Equal("18", Play.Label("Game2/scoreText"));
+		}
+	}
+
+	// Each face the customer shows replaces and destroys the copy before it.
+	[Fact]
+	public void ExpressionChangesDestroyTheFaceTheyReplace()
+	{
+		using (var play = new Play()) {
+			ToPickers(play);
+			Cook(play, 1);
+			var face = GameObject.Find("Game2/customerCharacter").GetComponent<UITexture>();
+			var first = face.mainTexture;
+			play.Run(Turns("CT", 6), "wait 0.5");
+			var bonusFace = face.mainTexture;
+			Assert.True(first == null && bonusFace != null);
+			play.Run("wait 1.5");
+			Assert.True(bonusFace == null && face.mainTexture != null);
+		}
+	}
+
 	// A finger held still on the disc for more than one 0.1 s movement sample loses the bonus.
 	[Theory]
 	[InlineData(0.2f, "extra")]
