@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 13 and 14: the materials list and the customer profile.
+// The materials list and the customer profile.
 public class CollectionTests
 {
 	static string Text(Transform t, string path) { return t.FindChild(path.Split('/')[0]).FindChild(path.Split('/')[1]).GetComponent<UILabel>().text; }

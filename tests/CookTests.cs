@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 4 to 7: starting a round, cooking, pausing and the result, then the rules they rest on.
+// Starting a round, cooking, pausing and the result, then the rules they rest on.
 public class CookTests
 {
 	const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;

@@ -4,7 +4,7 @@ using Prime31;
 using UnityEngine;
 using Xunit;
 
-// Jobs 8 to 12 and 15: the shopping hub, the gold shop, the stamina shop, the gacha and its draw,
+// The shopping hub, the gold shop, the stamina shop, the gacha and its draw,
 // and the test-purchase panel.
 public class ShopTests
 {
