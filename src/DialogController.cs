@@ -99,22 +99,22 @@ public class DialogController : MonoBehaviour {
 			string dropItemGroupID = GameDBController.Instance.GetFirstDropItemGroupIDByCharacterID(char_id);
 			List<DropItem> items = GameDBController.Instance.GetAllDropItemsByGroupID(System.Convert.ToInt16(dropItemGroupID));
 			List<int> itemsFiltered = new List<int>();
-			List<int> items1 = new List<int>();
-			List<int> items2 = new List<int>();
+			List<int> photoIDs = new List<int>();
+			List<int> shownPhotoIDs = new List<int>();
 			
 			foreach(DropItem item in items){
 				// Only drop entries of type 20 carry a photo, and Distinct keeps each photo once
 				// even if several drops share it.
 				if(item.type == "20"){
-					itemsFiltered.Add(System.Convert.ToInt16(item.target_photo));
+					itemsFiltered.Add(item.target_photo);
 				}
 			}
-			items1 = itemsFiltered.Distinct().ToList();
-			foreach(int ins in items1){
+			photoIDs = itemsFiltered.Distinct().ToList();
+			foreach(int photoID in photoIDs){
 				// Photo ids starting with the digit 6 are left out; the first digit also selects
 				// the cl_ck_ icon sprite below.
-				if(ins.ToString().Substring(0,1) != "6"){
-				items2.Add(ins);
+				if(photoID.ToString().Substring(0,1) != "6"){
+				shownPhotoIDs.Add(photoID);
 				}
 			}
 			
@@ -122,11 +122,10 @@ public class DialogController : MonoBehaviour {
 			// The shrink is applied each time the dialog opens, so it sets a fixed scale rather
 			// than compounding.
 			transform.FindChild ("PhotoNumbers").gameObject.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
-			foreach(int ins in items2){
-				TablePhotoCollection photoItem = GameDBController.Instance.GetPhotoData(ins);
-				GameObject newItem;
-				newItem = NGUITools.AddChild (transform.FindChild ("PhotoNumbers").gameObject, PhotoPrefab);
-				string photo = ins.ToString().Substring(0,1);
+			foreach(int photoID in shownPhotoIDs){
+				TablePhotoCollection photoItem = GameDBController.Instance.GetPhotoData(photoID);
+				GameObject newItem = NGUITools.AddChild (transform.FindChild ("PhotoNumbers").gameObject, PhotoPrefab);
+				string photo = photoID.ToString().Substring(0,1);
 				newItem.transform.FindChild("Icon").GetComponent<UISprite>().spriteName = "cl_ck_" + photo;
 				// Numbers are zero-padded to three digits, so 7 shows as 007.
 				newItem.transform.FindChild("Icon").transform.FindChild("Number").GetComponent<UILabel>().text = photoItem.number.ToString().PadLeft(3,'0');
@@ -138,8 +137,8 @@ public class DialogController : MonoBehaviour {
 			
 			items.Clear();
 			itemsFiltered.Clear();
-			items1.Clear();
-			items2.Clear();
+			photoIDs.Clear();
+			shownPhotoIDs.Clear();
 		}
 	
 		
@@ -149,10 +148,6 @@ public class DialogController : MonoBehaviour {
 			// Reward dialogs always open on the first item; the later items are shown by
 			// GoToNextGachaItem or GoToNextDropItem.
 			if(currentItem == 0){
-				item = new TableItems();
-				gachaItem = new TableGachaItem();
-				goldItem = new TableItems();
-		
 				item = GameDBController.Instance.GetItemDataByID(Gacha1Controller.Instance.allItemsFiltered[currentItem]);
 				gachaItem = GameDBController.Instance.GetGachaItemDataByID(Gacha1Controller.Instance.allItemsFiltered[currentItem]);
 				goldItem = GameDBController.Instance.GetItemDataByID(1);
@@ -180,10 +175,6 @@ public class DialogController : MonoBehaviour {
 		if(Application.loadedLevelName == "Game2" && GameController2.Instance.isPauseDialog == false){
 			currentItem = 0;
 			if(currentItem == 0){
-				item = new TableItems();
-				dropItem = new DropItem();
-				goldItem = new TableItems();
-		
 				item = GameDBController.Instance.GetItemDataByID(GameController2.Instance.allItemsFiltered[currentItem]);
 				dropItem = GameDBController.Instance.GetDropItemDataByID(GameController2.Instance.allItemsFiltered[currentItem]);
 				goldItem = GameDBController.Instance.GetItemDataByID(1);
@@ -205,10 +196,10 @@ public class DialogController : MonoBehaviour {
 		
 		// Restarting every tween on each enable replays the opening animation when the dialog is
 		// reused.
-		UITweener[] tw = gameObject.GetComponents<UITweener>();
-		foreach(UITweener jogatina in tw){
-			jogatina.ResetToBeginning();
-			jogatina.PlayForward();
+		UITweener[] tweens = gameObject.GetComponents<UITweener>();
+		foreach(UITweener tween in tweens){
+			tween.ResetToBeginning();
+			tween.PlayForward();
 		}
 	}
 	
@@ -221,10 +212,6 @@ public class DialogController : MonoBehaviour {
 		if(currentItem == 5){
 			Gacha1Controller.Instance.GoToGacha();
 		}else{
-			item = new TableItems();
-			gachaItem = new TableGachaItem();
-			goldItem = new TableItems();
-	
 			item = GameDBController.Instance.GetItemDataByID(Gacha1Controller.Instance.allItemsFiltered[currentItem]);
 			gachaItem = GameDBController.Instance.GetGachaItemDataByID(Gacha1Controller.Instance.allItemsFiltered[currentItem]);
 			goldItem = GameDBController.Instance.GetItemDataByID(1);
@@ -255,10 +242,6 @@ public class DialogController : MonoBehaviour {
 			GameController2.Instance.CloseRewardDialog();
 			CloseDialog();
 		}else{
-			item = new TableItems();
-			dropItem = new DropItem();
-			goldItem = new TableItems();
-		
 			item = GameDBController.Instance.GetItemDataByID(GameController2.Instance.allItemsFiltered[currentItem]);
 			dropItem = GameDBController.Instance.GetDropItemDataByID(GameController2.Instance.allItemsFiltered[currentItem]);
 			goldItem = GameDBController.Instance.GetItemDataByID(1);

@@ -88,10 +88,10 @@ public class InitController : MonoBehaviour {
 
 	public void Launch()
 	{
-		StartCoroutine(Launch2());
+		StartCoroutine(LaunchCoroutine());
 	}
 
-	private IEnumerator Launch2(){
+	private IEnumerator LaunchCoroutine(){
 		yield return new WaitForSeconds(1.0f);
 		SceneTransition.Instance.LoadLevel("Title", SceneTransition.Transition.Dissolve, 0.3f, 0f);
 	}

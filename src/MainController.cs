@@ -61,8 +61,7 @@ public class MainController : MonoBehaviour {
 			long userCurrentScore = System.Convert.ToInt64(PlayerPrefs.GetString("UserCurrentScore"));
 			long userTotalScore = System.Convert.ToInt64(PlayerPrefs.GetString("UserTotalScore"));
 			long newTotalScore = userTotalScore + userCurrentScore;
-			string tempScore = newTotalScore.ToString();
-			PlayerPrefs.SetString("UserTotalScore", tempScore);
+			PlayerPrefs.SetString("UserTotalScore", newTotalScore.ToString());
 			// Reset only after the total is written, so the next Start does not add the same round
 			// again. Example: total 1200 and current 300 become total 1500 and current 0.
 			PlayerPrefs.SetString("UserCurrentScore", "0");
@@ -160,15 +159,14 @@ public class MainController : MonoBehaviour {
 		M1Game.Instance.PlayVoice("start", null, 0f);
 		btnStart.GetComponent<Collider>().enabled = false;
 		
-		List<TojoCharactersTable> AllCharacters = new List<TojoCharactersTable>();
-		AllCharacters = GameDBController.Instance.GetAllCharacters();
+		List<TojoCharactersTable> AllCharacters = GameDBController.Instance.GetAllCharacters();
 		
 		List<int> RandomCharList = new List<int>();
-		foreach(TojoCharactersTable temp_TojoCharacter in AllCharacters) {
+		foreach(TojoCharactersTable character in AllCharacters) {
 			// A character is eligible when UserRank is at least its condition rank. At least one
 			// must qualify, or indexing the empty list throws.
-			if(PlayerPrefs.GetInt("UserRank") >= GameDBController.Instance.GetCharacterConditionRankByID(System.Convert.ToInt16(temp_TojoCharacter.char_id))) {
-				RandomCharList.Add(System.Convert.ToInt16(temp_TojoCharacter.char_id));
+			if(PlayerPrefs.GetInt("UserRank") >= GameDBController.Instance.GetCharacterConditionRankByID(character.char_id)) {
+				RandomCharList.Add(character.char_id);
 			}
 		}
 		System.Random rnd = new System.Random();
