@@ -419,8 +419,7 @@ public class GameController2 : MonoBehaviour {
 		ingredient.SetActive(true);
 
 		// Ingredient
-		string iconText = null;
-		iconText = GameDBController.Instance.GetItemIconByID(selectedIngredient2);
+		string iconText = GameDBController.Instance.GetItemIconByID(selectedIngredient2);
 		iconText = iconText.Replace ("icon_g_", "gg_");
 		if (iconText != null) {
 			Texture2D ingredientTex = Instantiate(Resources.Load ("Ingredients/" + iconText)) as Texture2D;
@@ -1796,13 +1795,11 @@ public class GameController2 : MonoBehaviour {
 	/// </summary>
 	int MaxPossibleScore ()
 	{
-		float MaxScore = 0f;
-		double score = GameDBController.Instance.GetCharacterBaseScoreByID (PlayerPrefs.GetInt ("CurrentCharacter")) * 10.0 * 2.0 / NumberOfBonusChecks ();
-		score = System.Math.Ceiling (score);
-		score *= 1.5;
-		score = System.Math.Ceiling (score);
-		MaxScore = (int)score * NumberOfBonusChecks ();
-		return (int)MaxScore;
+		double bonusPerCheck = GameDBController.Instance.GetCharacterBaseScoreByID (PlayerPrefs.GetInt ("CurrentCharacter")) * 10.0 * 2.0 / NumberOfBonusChecks ();
+		bonusPerCheck = System.Math.Ceiling (bonusPerCheck);
+		bonusPerCheck *= 1.5;
+		bonusPerCheck = System.Math.Ceiling (bonusPerCheck);
+		return (int)bonusPerCheck * NumberOfBonusChecks ();
 	}
 
 	int NormalBonus() {
@@ -1828,8 +1825,7 @@ public class GameController2 : MonoBehaviour {
 	/// 90.5 s fullTimer.
 	/// </summary>
 	int NumberOfBonusChecks() {
-		int numOfChecks = 18;
-		return numOfChecks;
+		return 18;
 	}
 
 	/// <summary>
@@ -1901,7 +1897,7 @@ public class GameController2 : MonoBehaviour {
 		// always level 1.
 		if(score == 0) {
 			score = GameDBController.Instance.GetCharacterBaseScoreByID (PlayerPrefs.GetInt ("CurrentCharacter")) * 10;
-			tasteLevel = TasteEvaluationLevel (score - score);
+			tasteLevel = TasteEvaluationLevel (0);
 		} else {
 			tasteLevel = TasteEvaluationLevel (score);
 		}
@@ -1916,8 +1912,7 @@ public class GameController2 : MonoBehaviour {
 
 		// Example: a player holding 999990 who earns 32 receives 9.
 		if(PlayerPrefs.GetInt ("UserGold") + obtainedGold > 999999) {
-			int diff = 999999 - PlayerPrefs.GetInt ("UserGold");
-			obtainedGold = diff;
+			obtainedGold = 999999 - PlayerPrefs.GetInt ("UserGold");
 		}
 
 		yield return new WaitForSeconds (1.0f);
@@ -2197,26 +2192,24 @@ public class GameController2 : MonoBehaviour {
 	/// Each digit flickers through 10 random values 0.03 s apart before settling, left to right. A
 	/// score of 324 takes about 0.9 s plus a frame per digit.
 	/// </summary>
-	IEnumerator Spinner(int intValue, UILabel go) {
+	IEnumerator Spinner(int intValue, UILabel label) {
 		string value = intValue.ToString ();
 		string currentText = string.Empty;
 		
 		for(int i=0; i<value.Length; i++) {
 			for(int x=0;x<10;x++) { // redundancy counter
 				if(currentText.Length > 0) {
-					go.GetComponent<UILabel>().text = currentText + UnityEngine.Random.Range(0, 9).ToString();
+					label.GetComponent<UILabel>().text = currentText + UnityEngine.Random.Range(0, 9).ToString();
 				} else {
-					go.GetComponent<UILabel>().text = UnityEngine.Random.Range(0, 9).ToString();
+					label.GetComponent<UILabel>().text = UnityEngine.Random.Range(0, 9).ToString();
 				}
-				go.GetComponent<UILabel>().text = currentText + UnityEngine.Random.Range(0, 9).ToString();
+				label.GetComponent<UILabel>().text = currentText + UnityEngine.Random.Range(0, 9).ToString();
 				M1Game.Instance.PlaySound(7);
 				yield return new WaitForSeconds(0.03f);
 			}
 
-			char[] digits = value.ToCharArray();
-			char digit2 = digits[i];
-			go.GetComponent<UILabel>().text = currentText + digit2.ToString();
-			currentText = go.GetComponent<UILabel>().text;
+			label.GetComponent<UILabel>().text = currentText + value[i].ToString();
+			currentText = label.GetComponent<UILabel>().text;
 
 			yield return new WaitForEndOfFrame();
 		}

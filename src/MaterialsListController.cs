@@ -37,7 +37,7 @@ public class MaterialsListController : MonoBehaviour {
 		for (int i = 0 ; i < slots.Count ; i++) {
 			// Only rows with type 10 are listed.
 			if (slots[i].type == 10) {
-				GameObject slot = NGUITools.AddChild(scrollView, slotPrefab) as GameObject;
+				GameObject slot = NGUITools.AddChild(scrollView, slotPrefab);
 				slot.name = slots[i].ToString();
 				// A quantity of 9999999 is shown as a word label instead of a count.
 				if(slots[i].quantity == 9999999) {

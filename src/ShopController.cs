@@ -90,7 +90,7 @@ public class ShopController : MonoBehaviour {
 	void PopulateScrollView() {
 		GameObject slotPrefab = Instantiate(Resources.Load("ShopSlot")) as GameObject;
 		for (int i = 0 ; i < slots.Count ; i++) {
-			GameObject slot = NGUITools.AddChild(scrollView, slotPrefab) as GameObject;
+			GameObject slot = NGUITools.AddChild(scrollView, slotPrefab);
 			// The slot's name is the item id. OpenItemDialog reads it from the buy button's
 			// parent, so renaming the slot or moving the button breaks the lookup.
 			slot.name = slots[i].item_id.ToString();
